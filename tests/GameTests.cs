@@ -35,6 +35,37 @@ namespace Snake.Tests
 		{
 			return typeof(SnakeControl).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(this.snake);
 		}
+		private void SetField(string name, object value)
+		{
+			typeof(SnakeControl).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(this.snake, value);
+		}
+		/// <summary>
+		/// Runs one timer tick by hand, as the paused timer would.
+		/// </summary>
+		private void Tick()
+		{
+			typeof(SnakeControl).GetMethod("OnTick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(this.snake, new object[] { null, EventArgs.Empty });
+		}
+		/// <summary>
+		/// Starts a game from the menu and pauses it, so that only Tick moves the snake.
+		/// </summary>
+		private void StartPaused()
+		{
+			this.Click("New Game");
+			this.Click("Pause");
+		}
+		/// <summary>
+		/// Puts the snack in the cell to the right of the head and moves onto it.
+		/// </summary>
+		private void EatAhead()
+		{
+			this.SetField("snackPosition", new Point(this.HeadPoint().X + 4, this.HeadPoint().Y));
+			this.Tick();
+		}
+		private int Interval()
+		{
+			return ((Timer)this.Field("gameTimer")).Interval;
+		}
 		private Point HeadPoint()
 		{
 			ArrayList points = (ArrayList)this.Field("snakePoints");
@@ -61,6 +92,36 @@ namespace Snake.Tests
 				System.Threading.Thread.Sleep(1);
 			}
 			Assert.Equal(new Point(start.X + 4, start.Y), this.HeadPoint());
+		}
+
+		[Fact]
+		public void EatingASnackGrowsTheSnakeAndPlacesANewSnack()
+		{
+			this.StartPaused();
+			int raised = 0;
+			this.snake.SnakeLengthChanged += delegate { ++raised; };
+			this.EatAhead();
+			Assert.Equal(6, this.snake.GetLength());
+			Assert.Equal(1, raised);
+			Assert.Equal("Snake - length 6", this.form.Text);
+			Point snack = (Point)this.Field("snackPosition");
+			Assert.True(snack.X % 4 == 0 && snack.Y % 4 == 0 && snack.X >= 0 && snack.X < 240 && snack.Y >= 0 && snack.Y < 240);
+			Assert.DoesNotContain(snack, ((ArrayList)this.Field("snakePoints")).ToArray());
+		}
+
+		[Fact]
+		public void EveryThirdLengthSpeedsUpWhileTheIntervalIsAbove25()
+		{
+			this.StartPaused();
+			this.EatAhead();
+			Assert.Equal(90, this.Interval());
+			this.EatAhead();
+			Assert.Equal(90, this.Interval());
+			((Timer)this.Field("gameTimer")).Interval = 25;
+			this.EatAhead();
+			this.EatAhead();
+			Assert.Equal(9, this.snake.GetLength());
+			Assert.Equal(25, this.Interval());
 		}
 	}
 }
