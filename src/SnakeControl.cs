@@ -226,6 +226,24 @@ namespace Snake
 					break;
 			}
 		}
+		/// <summary>
+		/// Makes the arrow keys input keys, so that dialog-key processing leaves them to OnKeyDown
+		/// </summary>
+		/// <param name="keyData"></param>
+		/// <returns></returns>
+		protected override bool IsInputKey(Keys keyData)
+		{
+			switch (keyData)
+			{
+				case Keys.Left:
+				case Keys.Right:
+				case Keys.Up:
+				case Keys.Down:
+					return true;
+				default:
+					return base.IsInputKey(keyData);
+			}
+		}
 		#region Paint Routines
 		/// <summary>
 		/// Override default OnPaint to draw the snake

@@ -62,6 +62,17 @@ namespace Snake.Tests
 			this.SetField("snackPosition", new Point(this.HeadPoint().X + 4, this.HeadPoint().Y));
 			this.Tick();
 		}
+		/// <summary>
+		/// Delivers a key as the message loop does: PreProcessMessage first, then the window procedure.
+		/// </summary>
+		private void Press(Keys key)
+		{
+			Message msg = Message.Create(this.snake.Handle, 0x100, (IntPtr)key, IntPtr.Zero);
+			if (!this.snake.PreProcessMessage(ref msg))
+			{
+				typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(this.snake, new object[] { msg });
+			}
+		}
 		private int Interval()
 		{
 			return ((Timer)this.Field("gameTimer")).Interval;
@@ -122,6 +133,42 @@ namespace Snake.Tests
 			this.EatAhead();
 			Assert.Equal(9, this.snake.GetLength());
 			Assert.Equal(25, this.Interval());
+		}
+
+		[Fact]
+		public void AnArrowKeyFromTheMessageLoopTurnsTheSnake()
+		{
+			this.StartPaused();
+			this.Press(Keys.Down);
+			this.Tick();
+			Assert.Equal(new Point(28, 12), this.HeadPoint());
+		}
+
+		[Fact]
+		public void SteeringRules()
+		{
+			this.StartPaused();
+			// An exact reversal is ignored.
+			this.Press(Keys.Left);
+			this.Tick();
+			Assert.Equal(new Point(32, 8), this.HeadPoint());
+			// Of several presses between two ticks the last one counts; 8 is down.
+			this.Press(Keys.D2);
+			this.Press(Keys.D8);
+			this.Tick();
+			Assert.Equal(new Point(32, 12), this.HeadPoint());
+			this.Press(Keys.D6);
+			this.Tick();
+			Assert.Equal(new Point(36, 12), this.HeadPoint());
+			this.Press(Keys.D2);
+			this.Tick();
+			Assert.Equal(new Point(36, 8), this.HeadPoint());
+			this.Press(Keys.D8);
+			this.Tick();
+			Assert.Equal(new Point(36, 4), this.HeadPoint());
+			this.Press(Keys.D4);
+			this.Tick();
+			Assert.Equal(new Point(32, 4), this.HeadPoint());
 		}
 	}
 }
