@@ -73,9 +73,57 @@ namespace Snake.Tests
 				typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(this.snake, new object[] { msg });
 			}
 		}
-		private int Interval()
+		/// <summary>
+		/// Pumps the message loop until the timer has moved the head, with a generous bound.
+		/// </summary>
+		private Point WaitForMove()
 		{
-			return ((Timer)this.Field("gameTimer")).Interval;
+			Point start = this.HeadPoint();
+			for (int i = 0; i < 100000 && this.HeadPoint() == start; ++i)
+			{
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(1);
+			}
+			return this.HeadPoint();
+		}
+		/// <summary>
+		/// Ticks until GameFinished is raised, at most the given number of ticks, while a timer closes
+		/// the death box; returns the ticks taken, or -1.
+		/// </summary>
+		private int TickUntilDead(int most)
+		{
+			bool boxSeen = false;
+			bool finishedAfterBox = false;
+			int ticks = 0;
+			EventHandler finished = delegate { finishedAfterBox = boxSeen; };
+			Timer closer = new Timer();
+			closer.Interval = 20;
+			closer.Tick += delegate
+			{
+				foreach (Form open in Application.OpenForms)
+				{
+					if (open.Text == "Snake Death")
+					{
+						boxSeen = true;
+						open.Close();
+						break;
+					}
+				}
+			};
+			this.snake.GameFinished += finished;
+			closer.Start();
+			while (!finishedAfterBox && ticks < most)
+			{
+				this.Tick();
+				++ticks;
+			}
+			closer.Dispose();
+			this.snake.GameFinished -= finished;
+			return finishedAfterBox ? ticks : -1;
+		}
+		private Timer GameTimer()
+		{
+			return (Timer)this.Field("gameTimer");
 		}
 		private Point HeadPoint()
 		{
@@ -97,12 +145,7 @@ namespace Snake.Tests
 			this.Click("New Game");
 			Assert.Equal(5, this.snake.GetLength());
 			Point start = this.HeadPoint();
-			for (int i = 0; i < 100000 && this.HeadPoint() == start; ++i)
-			{
-				Application.DoEvents();
-				System.Threading.Thread.Sleep(1);
-			}
-			Assert.Equal(new Point(start.X + 4, start.Y), this.HeadPoint());
+			Assert.Equal(new Point(start.X + 4, start.Y), this.WaitForMove());
 		}
 
 		[Fact]
@@ -125,14 +168,14 @@ namespace Snake.Tests
 		{
 			this.StartPaused();
 			this.EatAhead();
-			Assert.Equal(90, this.Interval());
+			Assert.Equal(90, this.GameTimer().Interval);
 			this.EatAhead();
-			Assert.Equal(90, this.Interval());
-			((Timer)this.Field("gameTimer")).Interval = 25;
+			Assert.Equal(90, this.GameTimer().Interval);
+			this.GameTimer().Interval = 25;
 			this.EatAhead();
 			this.EatAhead();
 			Assert.Equal(9, this.snake.GetLength());
-			Assert.Equal(25, this.Interval());
+			Assert.Equal(25, this.GameTimer().Interval);
 		}
 
 		[Fact]
@@ -169,6 +212,80 @@ namespace Snake.Tests
 			this.Press(Keys.D4);
 			this.Tick();
 			Assert.Equal(new Point(32, 4), this.HeadPoint());
+		}
+
+		[Fact]
+		public void RunningIntoAnyWallEndsTheGame()
+		{
+			foreach (Keys[] turns in new Keys[][] { new Keys[0], new Keys[] { Keys.Up }, new Keys[] { Keys.Down }, new Keys[] { Keys.Down, Keys.Left } })
+			{
+				this.StartPaused();
+				foreach (Keys turn in turns)
+				{
+					this.Press(turn);
+					this.Tick();
+				}
+				Assert.True(this.TickUntilDead(100) > 0);
+				Assert.False(this.GameTimer().Enabled);
+				Assert.Equal(5, this.snake.GetLength());
+				Assert.Equal("Snake - game over, length 5", this.form.Text);
+			}
+		}
+
+		[Fact]
+		public void TurningIntoItsOwnBodyEndsTheGame()
+		{
+			this.StartPaused();
+			foreach (Keys turn in new Keys[] { Keys.Down, Keys.Left })
+			{
+				this.Press(turn);
+				this.Tick();
+			}
+			this.Press(Keys.Up);
+			// The head reaches the body at the next tick; the top wall is four ticks away.
+			Assert.InRange(this.TickUntilDead(3), 1, 2);
+		}
+
+		[Fact]
+		public void PauseAndResumeOnlyDuringAGame()
+		{
+			Timer timer = this.GameTimer();
+			this.Click("Resume");
+			Assert.False(timer.Enabled);
+			this.Click("New Game");
+			this.Click("Pause");
+			Assert.False(timer.Enabled);
+			this.Click("Resume");
+			Point head = this.HeadPoint();
+			Assert.Equal(new Point(head.X + 4, head.Y), this.WaitForMove());
+			this.Click("Pause");
+			this.Press(Keys.Up);
+			Assert.True(this.TickUntilDead(100) > 0);
+			this.Click("Resume");
+			Assert.False(timer.Enabled);
+		}
+
+		[Fact]
+		public void ThePreviewIsPaintedInTheHeadAndBodyColoursOnTheBlockGrid()
+		{
+			this.snake.Head = Color.Blue;
+			this.snake.Body = Color.Green;
+			foreach (int size in new int[] { 4, 8 })
+			{
+				this.snake.BlockSize = size;
+				this.snake.Refresh();
+				Bitmap shot = new Bitmap(240, 240);
+				using (Graphics g = Graphics.FromImage(shot))
+				{
+					g.CopyFromScreen(this.snake.PointToScreen(Point.Empty), Point.Empty, shot.Size);
+				}
+				for (int i = 0; i < 6; ++i)
+				{
+					Color expected = i == 4 ? Color.Blue : i == 5 ? Color.White : Color.Green;
+					Assert.Equal(expected.ToArgb(), shot.GetPixel((2 + i) * size + 1, 2 * size + 1).ToArgb());
+				}
+				shot.Dispose();
+			}
 		}
 	}
 }
