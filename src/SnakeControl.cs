@@ -438,10 +438,11 @@ namespace Snake
 		{
 			bool bRet = false ;
 			// Check for Snake biting it's self
-			for(int i = 0 ; i < this.snakePoints.Count-1; ++i)
+			// The head's new cell against the body; the tail is skipped, as it leaves its cell in this move.
+			for(int i = 1 ; i < this.snakePoints.Count-1; ++i)
 			{
 				Point pt1 = (Point)this.snakePoints[i];
-				Point ptLast = (Point)this.snakePoints[this.snakePoints.Count-1];
+				Point ptLast = new Point(this.x,this.y);
 				if(pt1==ptLast)
 				{
 					this.DoDead();
