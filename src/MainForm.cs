@@ -23,7 +23,7 @@ namespace Snake
 		{
 			this.snakeControl = new SnakeControl();
 			this.snakeControl.Dock = DockStyle.Fill;
-			// Start and every move paint the board white, so the control's back colour must match.
+			// The board's colour: Start, every move and every repaint paint it.
 			this.snakeControl.BackColor = Color.White;
 			this.snakeControl.SnakeLengthChanged += new EventHandler(this.OnSnakeLengthChanged);
 			this.snakeControl.GameFinished += new EventHandler(this.OnGameFinished);

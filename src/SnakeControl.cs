@@ -153,7 +153,7 @@ namespace Snake
 			
 			// Draw the initial Snake 
 			Graphics gx = CreateGraphics();
-			gx.Clear(Color.White);
+			gx.Clear(this.BackColor);
 
 			SolidBrush sbBody = new SolidBrush(this.snakeBodyColor);
 			SolidBrush sbHead = new SolidBrush(this.snakeHeadColor);
@@ -409,7 +409,7 @@ namespace Snake
 			{
 				// remove last point to keep the snake short
 				// unless we just created a snack
-				SolidBrush sbBackground = new SolidBrush(Color.White);
+				SolidBrush sbBackground = new SolidBrush(this.BackColor);
 				Point blank = (Point)this.snakePoints[0];
 				// When the head moves into the cell the tail is leaving, erasing that cell would
 				// wipe the new head.
