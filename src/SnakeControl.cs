@@ -74,7 +74,7 @@ namespace Snake
 		/// Direction actually moved in; OnTick refuses to set it to the exact opposite of itself.
 		/// </summary>
 		private Keys snakeDirection;
-		private Point snackPosition;
+		private Point snackPosition = new Point(-1,-1);
 		#endregion
 		#region events
 		public event EventHandler SnakeLengthChanged;
@@ -258,8 +258,8 @@ namespace Snake
 			gx.Clear(this.BackColor);
 			SolidBrush sbBody = new SolidBrush(this.snakeBodyColor);
 			SolidBrush sbHead = new SolidBrush(this.snakeHeadColor);
-			// An empty point means no snack has been placed yet.
-			if(!this.snackPosition.IsEmpty)
+			// A point off the board, (-1,-1), means no snack has been placed yet.
+			if(this.snackPosition.X >= 0)
 			{
 				SolidBrush sbSnack = new SolidBrush(this.snackColor);
 				gx.FillRectangle(sbSnack,this.snackPosition.X,this.snackPosition.Y,this.blockSize,this.blockSize);
