@@ -441,9 +441,9 @@ namespace Snake
 			// The head's new cell against the body; the tail is skipped, as it leaves its cell in this move.
 			for(int i = 1 ; i < this.snakePoints.Count-1; ++i)
 			{
-				Point pt1 = (Point)this.snakePoints[i];
-				Point ptLast = new Point(this.x,this.y);
-				if(pt1==ptLast)
+				Point ptBody = (Point)this.snakePoints[i];
+				Point ptHead = new Point(this.x,this.y);
+				if(ptBody==ptHead)
 				{
 					this.DoDead();
 					bRet = true;
