@@ -248,11 +248,11 @@ namespace Snake
 		/// <summary>
 		/// Override default OnPaint to draw the snake
 		/// </summary>
-		/// <param name="paintg"></param>
+		/// <param name="e"></param>
 		/// <remarks> 
 		/// All the work to paint the Snake is done here
 		/// </remarks>
-		protected override void OnPaint(PaintEventArgs paintg)
+		protected override void OnPaint(PaintEventArgs e)
 		{
 			Graphics gx = CreateGraphics();
 			gx.Clear(this.BackColor);
