@@ -47,12 +47,14 @@ namespace Snake.Tests
 			typeof(SnakeControl).GetMethod("OnTick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(this.snake, new object[] { null, EventArgs.Empty });
 		}
 		/// <summary>
-		/// Starts a game from the menu and pauses it, so that only Tick moves the snake.
+		/// Starts a game from the menu and pauses it, so that only Tick moves the snake, and moves the
+		/// random snack off the board, so that no test eats it by chance.
 		/// </summary>
 		private void StartPaused()
 		{
 			this.Click("New Game");
 			this.Click("Pause");
+			this.SetField("snackPosition", new Point(-1, -1));
 		}
 		/// <summary>
 		/// Puts the snack in the cell to the right of the head and moves onto it.
