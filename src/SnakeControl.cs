@@ -439,10 +439,10 @@ namespace Snake
 			bool bRet = false ;
 			// Check for Snake biting it's self
 			// The head's new cell against the body; the tail is skipped, as it leaves its cell in this move.
+			Point ptHead = new Point(this.x,this.y);
 			for(int i = 1 ; i < this.snakePoints.Count-1; ++i)
 			{
 				Point ptBody = (Point)this.snakePoints[i];
-				Point ptHead = new Point(this.x,this.y);
 				if(ptBody==ptHead)
 				{
 					this.DoDead();
